@@ -38,7 +38,7 @@ namespace DalviTra.Tests
         public void StaffItemWithLocalFileGivesShapeWithoutDownload()
         {
             File.WriteAllText(FileManager.GetPresentationPath("local.musicxml"), "<score-partwise/>");
-            var item = new MusicScoreItem { music_name = "小星星", music_score = "http://127.0.0.1:1/none.musicx", music_score_local = "local.musicxml" };
+            var item = new MusicScoreItem { music_name = "小星星", music_score = "http://library/none.musicx", music_score_local = "local.musicxml" };
             Shape made = null;
             var progress = new List<int>();
 
