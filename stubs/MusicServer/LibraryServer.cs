@@ -97,9 +97,14 @@ namespace MusicServer
             {
                 var zip = new MemoryStream();
                 using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-                using (var writer = new StreamWriter(archive.CreateEntry("score.musicxml").Open()))
                 {
-                    writer.Write(MusicXml(score));
+                    // the same file at each request
+                    var entry = archive.CreateEntry("score.musicxml");
+                    entry.LastWriteTime = new DateTimeOffset(2026, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                    using (var writer = new StreamWriter(entry.Open()))
+                    {
+                        writer.Write(MusicXml(score));
+                    }
                 }
                 body = zip.ToArray();
             }

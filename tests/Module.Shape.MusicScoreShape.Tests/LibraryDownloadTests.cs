@@ -33,47 +33,46 @@ namespace DalviTra.Tests
         }
 
         // the first score of the list, as the music score library gets it
-        private static MusicScoreItem ListedScore()
+        private static Task<MusicScoreItem> ListedScore()
         {
             var listed = new TaskCompletionSource<MusicScoreItem>();
             HttpHelper.Post(HttpParam.GetAudioMusicList("", 0, 16, 0, 0, 0, 0, 0),
                 (string msg, ResponseModel res) => listed.SetResult(new MusicScoreItem(res.GetListData<MusicScoreModel>()[0])),
                 (string msg, ResponseModel res) => listed.SetException(new Exception(msg)));
-            return listed.Task.Result;
+            return listed.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
-        private static Shape Made(Action<MusicScoreItem, Action<Shape>, Action<int, int>> factory, MusicScoreItem item, List<int> progress)
+        private static Task<Shape> Made(Action<MusicScoreItem, Action<Shape>, Action<int, int>> factory, MusicScoreItem item, List<int> progress)
         {
             var made = new TaskCompletionSource<Shape>();
             factory(item, shape => made.SetResult(shape), (current, total) => progress.Add(current * 100 / total));
-            Assert.True(made.Task.Wait(10000));
-            return made.Task.Result;
+            return made.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         [Fact]
-        public void StaffFactoryDownloadsListedScore()
+        public async Task StaffFactoryDownloadsListedScore()
         {
-            var item = ListedScore();
+            var item = await ListedScore();
             var progress = new List<int>();
 
-            var shape = Made(MusicScoreShapeManager.MusicScoreShape, item, progress);
+            var shape = await Made(MusicScoreShapeManager.MusicScoreShape, item, progress);
 
             var local = ((MusicScoreShapeExtStyle)shape.extensionStyle).MusicScoreData.music_score_local;
-            var served = new HttpClient().GetByteArrayAsync(item.music_score).Result;
+            var served = await new HttpClient().GetByteArrayAsync(item.music_score);
             Assert.Equal(served, File.ReadAllBytes(FileManager.GetPresentationPath(local)));
             Assert.Equal(100, progress[progress.Count - 1]);
         }
 
         [Fact]
-        public void NumberedFactoryDownloadsListedZip()
+        public async Task NumberedFactoryDownloadsListedZip()
         {
-            var item = ListedScore();
+            var item = await ListedScore();
             var progress = new List<int>();
 
-            var shape = Made(MusicNumberedShapeManager.MusicNotationShape, item, progress);
+            var shape = await Made(MusicNumberedShapeManager.MusicNotationShape, item, progress);
 
             var local = ((MusicNumberedShapeExtStyle)shape.extensionStyle).file_local_path;
-            var served = new HttpClient().GetByteArrayAsync(item.numbermusic_score).Result;
+            var served = await new HttpClient().GetByteArrayAsync(item.numbermusic_score);
             Assert.Equal(served, File.ReadAllBytes(FileManager.GetPresentationPath(local)));
             Assert.Equal(new[] { -400d, -220d, 800d, 440d }, new[] { shape.shapeStyle.x, shape.shapeStyle.y, shape.shapeStyle.width, shape.shapeStyle.height });
             Assert.Equal(100, progress[progress.Count - 1]);
