@@ -52,5 +52,17 @@ namespace DalviTra.Tests
             Assert.Equal(100, progress[progress.Count - 1]);
             Assert.Equal(new List<string> { "local.musicxml", MusicScoreShapeConfig.DefaultImage }, new MusicScoreShapeManager().GetUsedResources(made));
         }
+
+        [Fact]
+        public void NumberedItemWithLocalFileGivesShapeWithThatFile()
+        {
+            File.WriteAllText(FileManager.GetPresentationPath("local.zip"), "zip");
+            var item = new MusicScoreItem { numbermusic_score = "http://library/none.zip", numbermusic_score_local = "local.zip" };
+            Shape made = null;
+
+            MusicNumberedShapeManager.MusicNotationShape(item, shape => made = shape);
+
+            Assert.Equal(new List<string> { "local.zip" }, new MusicNumberedShapeManager().GetUsedResources(made));
+        }
     }
 }

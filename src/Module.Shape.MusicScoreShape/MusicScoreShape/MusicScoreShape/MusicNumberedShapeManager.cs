@@ -108,6 +108,7 @@ namespace DalviTra
 			}
 			else
 			{
+				extStyle.file_local_path = model.numbermusic_score_local;
 				if (progress != null)
 					progress(100, 100);
 				if (finish != null) finish(shape);
