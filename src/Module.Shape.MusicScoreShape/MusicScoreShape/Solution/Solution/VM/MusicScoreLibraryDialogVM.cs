@@ -441,9 +441,9 @@ namespace DalviTra
                     ShowLog("下载乐谱["+ path + "]失败");
                 });
             }
-            foreach (var p2 in MusicScoreList)
+            foreach (var item in MusicScoreList)
             {
-                p2.IsChecked = p2.music_name == score.music_name;
+                item.IsChecked = item.music_name == score.music_name;
             }
         }
 
