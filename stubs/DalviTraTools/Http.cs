@@ -61,11 +61,6 @@ namespace DalviTra
             return Paginator("total_count");
         }
 
-        public int GetPageNo()
-        {
-            return Paginator("page_index");
-        }
-
         private int Paginator(string key)
         {
             object value;

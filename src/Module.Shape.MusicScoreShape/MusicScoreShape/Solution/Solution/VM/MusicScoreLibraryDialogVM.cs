@@ -584,8 +584,6 @@ namespace DalviTra
             HttpHelper.Post(param, (string msg, ResponseModel res) =>
             {
                 MusicFilterModel data = res.GetData<MusicFilterModel>();
-                int page = res.GetPageNo();
-                int count = res.GetDataCount();
                 success?.Invoke(data);
             }, (string msg, ResponseModel res) =>
             {
