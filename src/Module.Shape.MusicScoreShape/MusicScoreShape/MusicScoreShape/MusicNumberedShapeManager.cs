@@ -78,8 +78,8 @@ namespace DalviTra
 			double y = height/-2;
 			shape.shapeStyle.SetRect (x,y,width, height);
 
-			shape.extensionStyle = new MusicNumberedShapeExtStyle {BackgroundImage = MusicScoreShapeConfig.DefaultImage};
-			var extStyle = ((MusicNumberedShapeExtStyle)shape.extensionStyle);
+			var extStyle = new MusicNumberedShapeExtStyle {BackgroundImage = MusicScoreShapeConfig.DefaultImage};
+			shape.extensionStyle = extStyle;
 
 			if (progress != null)
 				progress(15, 100);

@@ -97,8 +97,8 @@ namespace DalviTra
 			double y = height/-2;
 			shape.shapeStyle.SetRect (x,y,width, height);
 
-			shape.extensionStyle = new MusicScoreShapeExtStyle {MusicScoreData = fastJSON.JSON.DeepCopy(model), BackgroundImage = MusicScoreShapeConfig.DefaultImage};
-			var extStyle = ((MusicScoreShapeExtStyle)shape.extensionStyle);
+			var extStyle = new MusicScoreShapeExtStyle {MusicScoreData = fastJSON.JSON.DeepCopy(model), BackgroundImage = MusicScoreShapeConfig.DefaultImage};
+			shape.extensionStyle = extStyle;
 
 			if (progress != null)
 				progress(15, 100);
